@@ -1,0 +1,65 @@
+using System;
+using System.Data;
+using System.Windows.Forms;
+using System.Data.SqlClient;
+
+namespace SQLMigrationUtility
+{
+    public partial class MigrationRecovery : Form
+    {
+        public MigrationRecovery()
+        {
+            InitializeComponent();
+        }
+
+        private void MigrationRecovery_Load(object sender, EventArgs e)
+        {
+            RefreshList();
+        }
+
+        private void buttonListRefresh_Click(object sender, EventArgs e)
+        {
+            RefreshList();
+        }
+        /// <summary>
+        /// Reloads the archive list with the newest migration first. Each entry is MIGRATION_ID, an
+        /// ampersand, then OBJECT_NAME and SERVER_NAME joined with no separator, for example
+        /// "7&amp;dbo.MyProcSRV01".
+        /// </summary>
+        private void RefreshList()
+        {
+            checkedListBox1.Items.Clear();
+            SqlConnection con = SQLSettings.AppSettings.ArchiveDatabaseConnection.GetConnection();
+            try
+            {
+                con.Open();
+                DataTable dt = new DataTable();
+                var cmd = con.CreateCommand();
+                cmd.CommandText = "SELECT * FROM SQLObjectArchive ORDER BY MIGRATION_DATE desc";
+
+                dt.Load(cmd.ExecuteReader());
+                for (int i = 0; i < dt.Rows.Count; i++)
+                {
+                    string item = dt.Rows[i]["MIGRATION_ID"].ToString() + "&" + dt.Rows[i]["OBJECT_NAME"].ToString() + dt.Rows[i]["SERVER_NAME"].ToString();
+                    checkedListBox1.Items.Add(item);
+                }
+
+            }
+            catch(System.Exception ex)
+            {
+                // Errors are only shown to the user, and the list keeps whatever rows were added
+                // before the failure.
+                MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                if (con != null)
+                    con.Close();
+            }
+        }
+
+       
+
+      
+    }
+}
