@@ -46,6 +46,8 @@ namespace SQLMigrationUtility {
         public ArchiveProcessor(MigrationJob job) {
             localeventsubscription = delegate { };
             localeventlogsubscription = delegate { };
+            ArchiveEventMessageHandler += localeventsubscription;
+            ArchiveEventLogHandler += localeventlogsubscription;
             MigJob = job;
         }
 

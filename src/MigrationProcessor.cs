@@ -31,6 +31,8 @@ namespace SQLMigrationUtility
             MJob = migjob;
             localeventsubscription = delegate { };
             localeventlogsubscription = delegate { };
+            MigrationEventMessageHandler += localeventsubscription;
+            MigrationEventLogHandler += localeventlogsubscription;
         }
         public void Migrate()
         {
