@@ -48,6 +48,7 @@ namespace SQLMigrationUtility
             this.buttonRevertMigration.TabIndex = 2;
             this.buttonRevertMigration.Text = "Revert Migration";
             this.buttonRevertMigration.UseVisualStyleBackColor = true;
+            this.buttonRevertMigration.Click += new System.EventHandler(this.buttonRevertMigration_Click);
             // 
             // MigrationRecovery
             // 

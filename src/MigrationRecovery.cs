@@ -7,6 +7,9 @@ namespace SQLMigrationUtility
 {
     public partial class MigrationRecovery : Form
     {
+        // The rows RefreshList read, so checked index i is row i.
+        private DataTable archiveRows;
+
         public MigrationRecovery()
         {
             InitializeComponent();
@@ -38,6 +41,7 @@ namespace SQLMigrationUtility
                 cmd.CommandText = "SELECT * FROM SQLObjectArchive ORDER BY MIGRATION_DATE desc";
 
                 dt.Load(cmd.ExecuteReader());
+                archiveRows = dt;
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     string item = dt.Rows[i]["MIGRATION_ID"].ToString() + "&" + dt.Rows[i]["OBJECT_NAME"].ToString() + dt.Rows[i]["SERVER_NAME"].ToString();
@@ -58,8 +62,37 @@ namespace SQLMigrationUtility
             }
         }
 
-       
-
-      
+        /// <summary>
+        /// Runs each checked entry's archived script, batch by batch, on the saved connection of the
+        /// server and database it was archived from.
+        /// </summary>
+        private void buttonRevertMigration_Click(object sender, EventArgs e)
+        {
+            MigrationCollections.LoadLists();
+            try
+            {
+                foreach (int i in checkedListBox1.CheckedIndices)
+                {
+                    DataRow row = archiveRows.Rows[i];
+                    ConnectionInfo target = MigrationCollections.ConnectionList.Find(c => c.ServerName == row["SERVER_NAME"].ToString() && c.DataBaseName == row["DATABASE_NAME"].ToString());
+                    using (SqlConnection con = target.GetConnection())
+                    {
+                        con.Open();
+                        var cmd = con.CreateCommand();
+                        foreach (string batch in row["DEFINITION"].ToString().Split(new[] { "GO---MigrateEngine" }, StringSplitOptions.None))
+                        {
+                            if (batch.Trim().Length == 0)
+                                continue;
+                            cmd.CommandText = batch;
+                            cmd.ExecuteNonQuery();
+                        }
+                    }
+                }
+            }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+        }
     }
 }
