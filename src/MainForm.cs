@@ -69,6 +69,9 @@ namespace SQLMigrationUtility
         private void comboBoxSource_SelectedIndexChanged(object sender, EventArgs e)
         {
             checkedListBoxObjects.Items.Clear();
+            // Refreshing the lists clears the selection.
+            if (comboBoxSource.SelectedItem == null)
+                return;
             SqlConnection con = ((ConnectionInfo)comboBoxSource.SelectedItem).GetConnection();
             try
             {
