@@ -45,15 +45,18 @@ public class TdsServer
                 Execute(database, batch, new Dictionary<string, object>(), "sa");
     }
 
-    // A database is made, empty, when it is first named.
     Database.Result Execute(string name, string sql, Dictionary<string, object> parameters, string user)
     {
         lock (databases)
-        {
-            if (!databases.TryGetValue(name, out var db))
-                databases[name] = db = new Database(name);
-            return sql == null ? null : db.Execute(sql, parameters, user);
-        }
+            return Get(name).Execute(sql, parameters, user);
+    }
+
+    // A database is made, empty, when it is first named.
+    Database Get(string name)
+    {
+        if (!databases.TryGetValue(name, out var db))
+            databases[name] = db = new Database(name);
+        return db;
     }
 
     void Serve(TcpClient client)
@@ -73,16 +76,19 @@ public class TdsServer
                     header = reader.ReadBytes(8);
                     if (header.Length < 8)
                         return;
-                    data.Write(reader.ReadBytes((header[2] << 8 | header[3]) - 8), 0, (header[2] << 8 | header[3]) - 8);
+                    byte[] body = reader.ReadBytes((header[2] << 8 | header[3]) - 8);
+                    data.Write(body, 0, body.Length);
                 } while ((header[1] & 1) == 0);
+                byte[] message = data.ToArray();
                 var w = new BinaryWriter(new MemoryStream());
                 if (header[0] == 0x12)
                     w.Write(PreloginReply);
                 else if (header[0] == 0x10)
                 {
-                    user = LoginString(data.ToArray(), 40);
-                    database = LoginString(data.ToArray(), 68);
-                    Execute(database, null, null, user);
+                    user = LoginString(message, 40);
+                    database = LoginString(message, 68);
+                    lock (databases)
+                        Get(database);
                     w.Write(new byte[] { 0xAD, 0x1E, 0, 1, 0x74, 0, 0, 4 });
                     BVarChar(w, "TdsStandIn");
                     w.Write(new byte[] { 0x0F, 0, 7, 0xD0, 0xE3 });
@@ -95,7 +101,7 @@ public class TdsServer
                     Done(w, 0, 0, 0);
                 }
                 else
-                    Answer(w, data.ToArray(), header[0], database, user);
+                    Answer(w, message, header[0], database, user);
                 Send(stream, ((MemoryStream)w.BaseStream).ToArray());
             }
         }
