@@ -111,9 +111,9 @@ namespace SQLMigrationUtility {
                     for (int j = 0; j < MigJob.ObjectList.Count; j++) {
                         // A null row means the object is absent on this destination; it is
                         // reported and skipped.
-                        DataRow row = Utilityz.GetObjectInfo(MigJob.ObjectList[j], dbConnection);
+                        DataRow row = Utility.GetObjectInfo(MigJob.ObjectList[j], dbConnection);
                         if (row != null) {
-                            SQLObject obj = new SQLObject(row, Utilityz.GetURNFromTableRow(row));
+                            SQLObject obj = new SQLObject(row, Utility.GetURNFromTableRow(row));
                             scriptList.Add(obj);
                             ArchiveEventMessageHandler(MigJob.ObjectList[j].ToString() + " -found");
                         }

@@ -76,7 +76,7 @@ namespace SQLMigrationUtility
             try
             {
                 con.Open();
-                checkedListBoxObjects.Items.AddRange(Utilityz.GetObjectList(con).ToArray());
+                checkedListBoxObjects.Items.AddRange(Utility.GetObjectList(con).ToArray());
             }
             catch (Exception ex)
             {

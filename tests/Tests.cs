@@ -61,7 +61,7 @@ public class Tests
         using (var con = Connection(source).GetConnection())
         {
             con.Open();
-            job.ObjectList = Utilityz.GetObjectList(con).Where(o => objects.Contains(o.ToString())).ToList();
+            job.ObjectList = Utility.GetObjectList(con).Where(o => objects.Contains(o.ToString())).ToList();
         }
         return job;
     }

@@ -4,7 +4,7 @@ using System.Data.SqlClient;
 
 namespace SQLMigrationUtility
 {
-    public static class Utilityz
+    public static class Utility
     {
         /// <summary>
         /// The object's row from sys.objects, or null when the database has no such object.
