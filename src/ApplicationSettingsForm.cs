@@ -22,7 +22,7 @@ namespace SQLMigrationUtility
 
             if (SQLSettings.AppSettings.ArchiveDatabaseConnection != null)
             {
-                foreach (SQLMigrationUtility.ConnectionInfo con in comboBoxArchiveDB.Items)
+                foreach (ConnectionInfo con in comboBoxArchiveDB.Items)
                 {
                     if (con.Equals(SQLSettings.AppSettings.ArchiveDatabaseConnection))
                     {
@@ -65,10 +65,10 @@ namespace SQLMigrationUtility
             // closes with OK.
             if (comboBoxArchiveDB.SelectedItem != null)
             {
-                SQLMigrationUtility.SQLSettings.AppSettings.ArchiveDatabaseConnection = (SQLMigrationUtility.ConnectionInfo)comboBoxArchiveDB.SelectedItem;
+                SQLSettings.AppSettings.ArchiveDatabaseConnection = (ConnectionInfo)comboBoxArchiveDB.SelectedItem;
                 // Reloading right after saving makes AppSettings hold what was written to disk.
-                SQLMigrationUtility.SQLSettings.SaveSettings();
-                SQLMigrationUtility.SQLSettings.LoadSettings();
+                SQLSettings.SaveSettings();
+                SQLSettings.LoadSettings();
             }
 
 
@@ -78,7 +78,7 @@ namespace SQLMigrationUtility
         private void button1_Click(object sender, EventArgs e)
         {
             // Process.Start on a folder path opens it in the shell's file browser.
-            System.Diagnostics.Process.Start(SQLMigrationUtility.SQLSettings.GetFolderName());
+            Process.Start(SQLSettings.GetFolderName());
         }
 
     }

@@ -72,7 +72,7 @@ namespace SQLMigrationUtility {
             catch (Exception ex) {
                 // Without the archive connection nothing is scripted, so the run ends before any
                 // destination is opened.
-                SQLMigrationUtility.LoggingWorker.AppendLog(ex);
+                LoggingWorker.AppendLog(ex);
                 ArchiveSuccessful = false;
                 ArchiveEventMessageHandler("Unable to connect to archive server review Log tab");
                 ArchiveEventLogHandler(ex.Message);
@@ -99,10 +99,9 @@ namespace SQLMigrationUtility {
                     string servername = MigJob.CurrentMigrationPath.DestinationCollection[i].ServerName;
 
                     dbConnection.Open();
-                    Microsoft.SqlServer.Management.Smo.Server sqlServer;
-                    Microsoft.SqlServer.Management.Common.ServerConnection srvConnection = new ServerConnection(dbConnection);
+                    ServerConnection srvConnection = new ServerConnection(dbConnection);
                     srvConnection.Connect();
-                    sqlServer = new Microsoft.SqlServer.Management.Smo.Server(srvConnection);
+                    Server sqlServer = new Server(srvConnection);
 
 
                     Scripter scriptMaker = new Scripter(sqlServer);
@@ -191,10 +190,8 @@ namespace SQLMigrationUtility {
             StringCollection col2 = scriptMaker.Script(urn);
 
             //if exists, select is drop + create statement
-            string s = col1[0];
-
             //full has everything in it we need
-            string full = s + "\r\nGO---MigrateEngine\r\n";
+            string full = col1[0] + "\r\nGO---MigrateEngine\r\n";
 
             // Only the first string of the drop pass is kept. Every string of the create pass
             // follows it, each ended by a GO line, so the stored text splits back into batches.

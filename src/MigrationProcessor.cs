@@ -103,9 +103,9 @@ namespace SQLMigrationUtility
         /// </summary>
         public void ScriptObjects(String servername, String dbname, Scripter scriptMaker, SQLObject scriptme, SqlCommand destCmd)
         {
-            Urn[] uri = new Urn[1];
+            Urn[] urn = new Urn[1];
 
-            uri[0] = new Urn(scriptme.URN);
+            urn[0] = new Urn(scriptme.URN);
             //change options of output
             scriptMaker.Options.ScriptSchema = true;
             scriptMaker.Options.ScriptDrops = true;
@@ -119,7 +119,7 @@ namespace SQLMigrationUtility
             scriptMaker.Options.DriAll = true;
 
             MigrationEventMessageHandler.Invoke("Scripting:" + scriptme.ToString());
-            System.Collections.Specialized.StringCollection sc = scriptMaker.Script(uri);
+            System.Collections.Specialized.StringCollection sc = scriptMaker.Script(urn);
 
             if (Abort)
             {
@@ -140,7 +140,7 @@ namespace SQLMigrationUtility
             scriptMaker.Options.ScriptDrops = false;
             scriptMaker.Options.IncludeIfNotExists = false;
 
-            System.Collections.Specialized.StringCollection sc2 = scriptMaker.Script(uri);
+            System.Collections.Specialized.StringCollection sc2 = scriptMaker.Script(urn);
 
 
             if (Abort)
