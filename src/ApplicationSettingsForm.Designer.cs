@@ -19,7 +19,7 @@ namespace SQLMigrationUtility
             this.comboBoxArchiveDB = new System.Windows.Forms.ComboBox();
             this.buttonManageConnections = new System.Windows.Forms.Button();
             this.buttonOK = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.buttonOpenSettingsFolder = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // label1
@@ -64,22 +64,22 @@ namespace SQLMigrationUtility
             this.buttonOK.UseVisualStyleBackColor = true;
             this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
             // 
-            // button1
+            // buttonOpenSettingsFolder
             // 
-            this.button1.Location = new System.Drawing.Point(238, 73);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(200, 23);
-            this.button1.TabIndex = 4;
-            this.button1.Text = "Open Settings Folder";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.buttonOpenSettingsFolder.Location = new System.Drawing.Point(238, 73);
+            this.buttonOpenSettingsFolder.Name = "buttonOpenSettingsFolder";
+            this.buttonOpenSettingsFolder.Size = new System.Drawing.Size(200, 23);
+            this.buttonOpenSettingsFolder.TabIndex = 4;
+            this.buttonOpenSettingsFolder.Text = "Open Settings Folder";
+            this.buttonOpenSettingsFolder.UseVisualStyleBackColor = true;
+            this.buttonOpenSettingsFolder.Click += new System.EventHandler(this.buttonOpenSettingsFolder_Click);
             // 
             // ApplicationSettingsForm
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(450, 336);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.buttonOpenSettingsFolder);
             this.Controls.Add(this.buttonOK);
             this.Controls.Add(this.buttonManageConnections);
             this.Controls.Add(this.comboBoxArchiveDB);
@@ -96,6 +96,6 @@ namespace SQLMigrationUtility
         private System.Windows.Forms.ComboBox comboBoxArchiveDB;
         private System.Windows.Forms.Button buttonManageConnections;
         private System.Windows.Forms.Button buttonOK;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button buttonOpenSettingsFolder;
     }
 }

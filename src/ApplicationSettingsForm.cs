@@ -75,7 +75,7 @@ namespace SQLMigrationUtility
             DialogResult = DialogResult.OK;
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void buttonOpenSettingsFolder_Click(object sender, EventArgs e)
         {
             // Process.Start on a folder path opens it in the shell's file browser.
             Process.Start(SQLSettings.GetFolderName());

@@ -15,18 +15,18 @@ namespace SQLMigrationUtility
 
         private void InitializeComponent()
         {
-            this.checkedListBox1 = new System.Windows.Forms.CheckedListBox();
+            this.checkedListBoxArchive = new System.Windows.Forms.CheckedListBox();
             this.buttonListRefresh = new System.Windows.Forms.Button();
             this.buttonRevertMigration = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
-            // checkedListBox1
+            // checkedListBoxArchive
             // 
-            this.checkedListBox1.FormattingEnabled = true;
-            this.checkedListBox1.Location = new System.Drawing.Point(12, 88);
-            this.checkedListBox1.Name = "checkedListBox1";
-            this.checkedListBox1.Size = new System.Drawing.Size(588, 214);
-            this.checkedListBox1.TabIndex = 0;
+            this.checkedListBoxArchive.FormattingEnabled = true;
+            this.checkedListBoxArchive.Location = new System.Drawing.Point(12, 88);
+            this.checkedListBoxArchive.Name = "checkedListBoxArchive";
+            this.checkedListBoxArchive.Size = new System.Drawing.Size(588, 214);
+            this.checkedListBoxArchive.TabIndex = 0;
             // 
             // buttonListRefresh
             // 
@@ -57,7 +57,7 @@ namespace SQLMigrationUtility
             this.ClientSize = new System.Drawing.Size(612, 355);
             this.Controls.Add(this.buttonRevertMigration);
             this.Controls.Add(this.buttonListRefresh);
-            this.Controls.Add(this.checkedListBox1);
+            this.Controls.Add(this.checkedListBoxArchive);
             this.Name = "MigrationRecovery";
             this.Text = "Migration Recovery";
             this.Load += new System.EventHandler(this.MigrationRecovery_Load);
@@ -65,7 +65,7 @@ namespace SQLMigrationUtility
 
         }
 
-        private System.Windows.Forms.CheckedListBox checkedListBox1;
+        private System.Windows.Forms.CheckedListBox checkedListBoxArchive;
         private System.Windows.Forms.Button buttonListRefresh;
         private System.Windows.Forms.Button buttonRevertMigration;
     }

@@ -31,7 +31,7 @@ namespace SQLMigrationUtility
         /// </summary>
         private void RefreshList()
         {
-            checkedListBox1.Items.Clear();
+            checkedListBoxArchive.Items.Clear();
             SqlConnection con = SQLSettings.AppSettings.ArchiveDatabaseConnection.GetConnection();
             try
             {
@@ -45,7 +45,7 @@ namespace SQLMigrationUtility
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     string item = dt.Rows[i]["MIGRATION_ID"].ToString() + "&" + dt.Rows[i]["OBJECT_NAME"].ToString() + dt.Rows[i]["SERVER_NAME"].ToString();
-                    checkedListBox1.Items.Add(item);
+                    checkedListBoxArchive.Items.Add(item);
                 }
 
             }
@@ -71,7 +71,7 @@ namespace SQLMigrationUtility
             MigrationCollections.LoadLists();
             try
             {
-                foreach (int i in checkedListBox1.CheckedIndices)
+                foreach (int i in checkedListBoxArchive.CheckedIndices)
                 {
                     DataRow row = archiveRows.Rows[i];
                     ConnectionInfo target = MigrationCollections.ConnectionList.Find(c => c.ServerName == row["SERVER_NAME"].ToString() && c.DataBaseName == row["DATABASE_NAME"].ToString());

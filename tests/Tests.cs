@@ -212,7 +212,7 @@ public class Tests
         using (var form = new MigrationRecovery())
         {
             form.Show();
-            var list = Find<CheckedListBox>(form, "checkedListBox1");
+            var list = Find<CheckedListBox>(form, "checkedListBoxArchive");
             string server = Connection("").ServerName;
             Assert.Equal(new[] { "2&dbo.P" + server, "1&dbo.P" + server }, list.Items.Cast<string>());
             list.SetItemChecked(1, true);
