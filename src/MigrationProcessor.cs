@@ -128,14 +128,6 @@ namespace SQLMigrationUtility
             }
 
 
-            //The first lines are usually for dropping 
-            foreach (string s in sc)
-            {
-                // Each script string runs as its own batch.
-                destCmd.CommandText = s;
-                destCmd.ExecuteNonQuery();
-            }
-
             //Now drop them and rebuild because of FK constraints
             scriptMaker.Options.ScriptDrops = false;
             scriptMaker.Options.IncludeIfNotExists = false;
@@ -147,6 +139,14 @@ namespace SQLMigrationUtility
             {
                 MigrationSuccessful = false;
                 return;
+            }
+
+            //The first lines are usually for dropping 
+            foreach (string s in sc)
+            {
+                // Each script string runs as its own batch.
+                destCmd.CommandText = s;
+                destCmd.ExecuteNonQuery();
             }
            
             MigrationEventMessageHandler.Invoke("Migrating:" + scriptme.ToString());
