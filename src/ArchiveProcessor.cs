@@ -76,6 +76,7 @@ namespace SQLMigrationUtility {
                 ArchiveSuccessful = false;
                 ArchiveEventMessageHandler("Unable to connect to archive server review Log tab");
                 ArchiveEventLogHandler(ex.Message);
+                archiveDB.Dispose();
                 return;
             }
 
@@ -87,6 +88,7 @@ namespace SQLMigrationUtility {
                 try {
                     if (Abort) {
                         ArchiveSuccessful = false;
+                        archiveDB.Dispose();
                         return;
                     }
 
@@ -125,6 +127,8 @@ namespace SQLMigrationUtility {
                         if (Abort) {
                             ArchiveEventMessageHandler("Completed");
                             ArchiveSuccessful = false;
+                            dbConnection.Dispose();
+                            archiveDB.Dispose();
                             return;
                         }
                     }
@@ -144,7 +148,7 @@ namespace SQLMigrationUtility {
                     LoggingWorker.AppendLog(ex);
                     ArchiveSuccessful = false;
                     archiveDB.Dispose(); // for if something unexpected fails
-                    dbConnection.Dispose(); //again
+                    dbConnection?.Dispose(); //again
                     break; //get out
                 }
             }

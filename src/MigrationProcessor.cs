@@ -37,10 +37,11 @@ namespace SQLMigrationUtility
         public void Migrate()
         {
             MigrationEventMessageHandler("Starting migration...");
+            SqlConnection sourceSqlConn = null, destinationSqlConn = null;
             try
             {
                 //Make source connection
-                SqlConnection sourceSqlConn = MJob.CurrentMigrationPath.SourceConnection.GetConnection();
+                sourceSqlConn = MJob.CurrentMigrationPath.SourceConnection.GetConnection();
                 sourceSqlConn.Open();
                 MigrationEventMessageHandler.Invoke("Connecting to source:" + MJob.CurrentMigrationPath.SourceConnection.ToString());
 
@@ -55,7 +56,7 @@ namespace SQLMigrationUtility
                 for (int i = 0; i < MJob.CurrentMigrationPath.DestinationCollection.Count;i++ )
                 {
                     MigrationEventMessageHandler.Invoke("Connecting to destination:" + MJob.CurrentMigrationPath.DestinationCollection[i].ToString());
-                    SqlConnection destinationSqlConn = MJob.CurrentMigrationPath.DestinationCollection[i].GetConnection();
+                    destinationSqlConn = MJob.CurrentMigrationPath.DestinationCollection[i].GetConnection();
                     destinationSqlConn.Open();
                     SqlCommand destCommand = destinationSqlConn.CreateCommand();
 
@@ -68,6 +69,8 @@ namespace SQLMigrationUtility
                         if (Abort)
                         {
                             MigrationSuccessful = false;
+                            destinationSqlConn.Dispose();
+                            sourceSqlConn.Dispose();
                             MigrationEventMessageHandler("Completed");
                             return;
                         
@@ -92,6 +95,8 @@ namespace SQLMigrationUtility
                 MigrationEventLogHandler(ex.Message);
                 LoggingWorker.AppendLog(ex);
                 MigrationSuccessful = false;
+                destinationSqlConn?.Dispose();
+                sourceSqlConn?.Dispose();
             }
 
             MigrationEventMessageHandler("Completed");
