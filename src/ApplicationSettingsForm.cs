@@ -57,6 +57,7 @@ namespace SQLMigrationUtility
             {
                 RefreshListBox();
             }
+            cm.Dispose();
         }
 
         private void buttonOK_Click(object sender, EventArgs e)

@@ -149,23 +149,27 @@ namespace SQLMigrationUtility
 
         private void buttonConnectionManager_Click(object sender, EventArgs e)
         {
-            if (new ConnectionManager().ShowDialog() == DialogResult.OK)
-                RefreshLists();
+            using (ConnectionManager cm = new ConnectionManager())
+                if (cm.ShowDialog() == DialogResult.OK)
+                    RefreshLists();
         }
 
         private void buttonSettings_Click(object sender, EventArgs e)
         {
-            new ApplicationSettingsForm().ShowDialog();
+            using (ApplicationSettingsForm form = new ApplicationSettingsForm())
+                form.ShowDialog();
         }
 
         private void buttonRecovery_Click(object sender, EventArgs e)
         {
-            new MigrationRecovery().ShowDialog();
+            using (MigrationRecovery form = new MigrationRecovery())
+                form.ShowDialog();
         }
 
         private void buttonPDFUpdater_Click(object sender, EventArgs e)
         {
-            new PDFUpdaterForm().ShowDialog();
+            using (PDFUpdaterForm form = new PDFUpdaterForm())
+                form.ShowDialog();
         }
     }
 }

@@ -39,6 +39,7 @@ namespace SQLMigrationUtility
             {
                 RefreshComboBox();
             }
+            cm.Dispose();
         }
     }
 }
